@@ -95,7 +95,7 @@ namespace Keysight.Wfe.FileOperations
             }
             clsSeqFile = (ISEQ_File)GetFileObject(FilePath);
             clsSeqFile.MetaData = MetaDatasettings;
-            clsSeqFile.WriteSequences(SequenceList, folderName, enumChannelID.CH1);
+            clsSeqFile.WriteSequences(SequenceList, folderName, enumChannelID.Channel1);
 
             clsSeqFile = null;
         }

@@ -34,7 +34,7 @@ namespace Keysight.Wfe.FileOperations
                             SkipBytes = Convert.ToInt32(settings[enumImportExportSettings.eBytesToSkip]),
                             Instrument = (string)settings[enumImportExportSettings.eInstrument],
                             MaxLimitsToImport = Convert.ToInt32(settings[enumImportExportSettings.eMaximumSamples])
-                        }.ReadSegmentsList(enumChannelID.Ch1);
+                        }.ReadSegmentsList(enumChannelID.Channel1);
                 }
                 // The text path requires delimiters, voltage limits, sample limits, rows to skip
                 // and the selected column indexes in the settings.
@@ -85,7 +85,7 @@ namespace Keysight.Wfe.FileOperations
                     // settings dictionary holds.
                     oImportFileWrite.Settings = enumSettings.eDefault;
                     oImportFileWrite.DataDelimiter = enumDataDelimiter.eComma;
-                    oImportFileWrite.WriteSegments(oSegmentListDitionary, enumChannelID.Ch1);
+                    oImportFileWrite.WriteSegments(oSegmentListDitionary, enumChannelID.Channel1);
                 }
             }
             catch (Exception)
