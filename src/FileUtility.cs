@@ -50,8 +50,10 @@ namespace Keysight.Wfe.FileOperations
         public static IDictionary<enumMetaDataParams, object> GetMetaDataForFile(string strFilePath)
         {
             IData_File oFile = FileFactory.GetFileForSeq(strFilePath);
-            IDictionary<enumMetaDataParams, object> oMetaData = oFile.ReadMetaData();
+            // Reading the data points fills the file's metadata as ReadMetaData would, so the file
+            // is read once.
             float[] fDataPoints = oFile.GetDataPoints();
+            IDictionary<enumMetaDataParams, object> oMetaData = oFile.MetaData;
             if (!oMetaData.ContainsKey(enumMetaDataParams.eMinVal) || !oMetaData.ContainsKey(enumMetaDataParams.eMaxVal))
             {
                 oMetaData[enumMetaDataParams.eMinVal] = fDataPoints.Min();
