@@ -71,7 +71,8 @@ namespace Keysight.Wfe.FileOperations
                     }
 
                     // Once maximumSamples data rows are read, the next row is inspected only to
-                    // warn that the file holds more data, and reading stops here.
+                    // warn that the file holds more data when its value lies outside the voltage
+                    // limits, and reading stops here.
                     if (++rowNumber == maximumSamples)
                     {
                         // ReadFields returns null at end of data; the resulting exception is
@@ -83,7 +84,7 @@ namespace Keysight.Wfe.FileOperations
                             {
                                 // Only the first selected column is checked, because of the break
                                 // that follows.
-                                if ((float)Convert.ToDouble(stringArray[index]) < minimumSamples || (float)Convert.ToDouble(stringArray[index]) > maximumSamples)
+                                if ((float)Convert.ToDouble(stringArray[index]) < minVoltage || (float)Convert.ToDouble(stringArray[index]) > maxVoltage)
                                 {
 
                                     if (MessageBoxEx.Show(

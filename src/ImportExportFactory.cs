@@ -58,7 +58,7 @@ namespace Keysight.Wfe.FileOperations
 
         /// <summary>
         /// Writes segments as CSV or BIN, chosen by extension. Other extensions write nothing, and
-        /// every exception is swallowed, so the caller gets no sign of failure.
+        /// a write error reaches the caller.
         /// </summary>
         public static void Export(IDictionary<enumChannelID, IList<ISegment>> oSegmentListDitionary, string fileName, IDictionary<enumImportExportSettings, object> settings)
         {
@@ -90,6 +90,7 @@ namespace Keysight.Wfe.FileOperations
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

@@ -141,186 +141,188 @@ namespace Keysight.Wfe.FileOperations
         {
             IDictionary<enumChannelID, IList<ISegment>> oSegmentsListDictionary = new Dictionary<enumChannelID, IList<ISegment>>();
             int startIndex = 0;
-            FileStream fReadFile = new FileStream(FileName, FileMode.Open, FileAccess.Read);
-            StreamReader sReadFile = new StreamReader(fReadFile);
-            char[] sep = { ',' };
-
-            //file version
-            string sReadLine = sReadFile.ReadLine();
-
-            //Should be version number
-            if (!sReadLine.Equals(WVF_OLD_FILE_VERSION_01_00_00))
+            using (FileStream fReadFile = new FileStream(FileName, FileMode.Open, FileAccess.Read))
+            using (StreamReader sReadFile = new StreamReader(fReadFile))
             {
-                throw new Exception("File version conflict error reading  version " + WVF_OLD_FILE_VERSION_01_00_00 + " file");
-            }
-            else MetaData[enumMetaDataParams.eSamplingRate] = 1000d; //Harcord for old version
+                char[] sep = { ',' };
 
-            //Read channel
-            sReadLine = sReadFile.ReadLine();
-            string[] lines = sReadLine.Split(sep[0]);
-            IList<ISegment> oSegments = new List<ISegment>();
-            do
-            {
-                sReadLine = sReadFile.ReadLine();
-                lines = sReadLine.Split(sep[0]);
-                string[] splitSegment = lines[0].Split(new char[] { '.' });
-                ISegment oNewSegment = null;
-                enumOldSegments oSegmentType = (enumOldSegments)Enum.Parse(typeof(enumOldSegments), splitSegment[1]);
-                int DataSampleCount = Convert.ToInt32(lines[1], _cultureToUse);
-                if (DataSampleCount < 0)
+                //file version
+                string sReadLine = sReadFile.ReadLine();
+
+                //Should be version number
+                if (!sReadLine.Equals(WVF_OLD_FILE_VERSION_01_00_00))
                 {
-                    throw new Exception("Invalid number of samples in segment");
+                    throw new Exception("File version conflict error reading  version " + WVF_OLD_FILE_VERSION_01_00_00 + " file");
                 }
-                switch (oSegmentType)
+                else MetaData[enumMetaDataParams.eSamplingRate] = 1000d; //Harcord for old version
+
+                //Read channel
+                sReadLine = sReadFile.ReadLine();
+                string[] lines = sReadLine.Split(sep[0]);
+                IList<ISegment> oSegments = new List<ISegment>();
+                do
                 {
-                    case enumOldSegments.SineSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-
-
-                            oNewSegment = new WaveformLibrary.SineSegment(cycles, DataSampleCount, amp, offset, phase, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.TriangleSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.TriangleSegment(cycles, DataSampleCount, amp, offset, phase, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.SquareSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-                            double DutyCycle = Convert.ToDouble(lines[6], _cultureToUse);
-                            oNewSegment = new WaveformLibrary.SquareSegment(cycles, DataSampleCount, amp, offset, phase, DutyCycle * 100, _minCutOff, _maxCutOff);
-                            //Create Square segment
-                        }
-                        break;
-                    case enumOldSegments.SawToothSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.RampSegment(cycles, DataSampleCount, amp, offset, phase, 100, _minCutOff, _maxCutOff);
-                            (oNewSegment as IRampSegment).Symmetry = 1;
-                        }
-                        break;
-                    case enumOldSegments.NegativeSawToothSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.RampSegment(cycles, DataSampleCount, amp, offset, phase, 100, _minCutOff, _maxCutOff);
-                            (oNewSegment as IRampSegment).Symmetry = 0;
-                        }
-                        break;
-                    case enumOldSegments.SincSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-                            double crestFactor = Convert.ToDouble(lines[6], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.SincSegment(cycles, DataSampleCount, amp, offset, phase, crestFactor, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.ExpRiseSegment:
-                        {
-                            double amp = Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-                            double dampFactor = Convert.ToDouble(lines[6], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.ExpRiseSegment(cycles, DataSampleCount, amp, offset, phase, dampFactor, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.ExpFallSegment:
-                        {
-                            double amp = Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-                            double cycles = Convert.ToDouble(lines[4], _cultureToUse);
-                            double phase = Convert.ToDouble(lines[5], _cultureToUse);
-                            double dampFactor = Convert.ToDouble(lines[6], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.ExpFallSegment(cycles, DataSampleCount, amp, offset, phase, dampFactor, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.NoiseSegment:
-                        {
-                            double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
-                            double offset = Convert.ToDouble(lines[3], _cultureToUse);
-
-                            oNewSegment = new WaveformLibrary.NoiseSegment(DataSampleCount, amp, offset, _minCutOff, _maxCutOff);
-                        }
-                        break;
-                    case enumOldSegments.DCSegment:
-                        {
-                            double offset = Convert.ToDouble(lines[2], _cultureToUse);
-                            oNewSegment = new WaveformLibrary.DCSegment(DataSampleCount, offset);
-
-                        }
-                        break;
-                    case enumOldSegments.ArbitrarySegment:
-                        {
-                            sReadLine = sReadFile.ReadLine();
-                            lines = sReadLine.Split(sep[0]);
-                            if (_ReadSegmentData)
+                    sReadLine = sReadFile.ReadLine();
+                    lines = sReadLine.Split(sep[0]);
+                    string[] splitSegment = lines[0].Split(new char[] { '.' });
+                    ISegment oNewSegment = null;
+                    enumOldSegments oSegmentType = (enumOldSegments)Enum.Parse(typeof(enumOldSegments), splitSegment[1]);
+                    int DataSampleCount = Convert.ToInt32(lines[1], _cultureToUse);
+                    if (DataSampleCount < 0)
+                    {
+                        throw new Exception("Invalid number of samples in segment");
+                    }
+                    switch (oSegmentType)
+                    {
+                        case enumOldSegments.SineSegment:
                             {
-                                if (_mapCh2DataArray != null)
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+
+
+                                oNewSegment = new WaveformLibrary.SineSegment(cycles, DataSampleCount, amp, offset, phase, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.TriangleSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.TriangleSegment(cycles, DataSampleCount, amp, offset, phase, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.SquareSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+                                double DutyCycle = Convert.ToDouble(lines[6], _cultureToUse);
+                                oNewSegment = new WaveformLibrary.SquareSegment(cycles, DataSampleCount, amp, offset, phase, DutyCycle * 100, _minCutOff, _maxCutOff);
+                                //Create Square segment
+                            }
+                            break;
+                        case enumOldSegments.SawToothSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.RampSegment(cycles, DataSampleCount, amp, offset, phase, 100, _minCutOff, _maxCutOff);
+                                (oNewSegment as IRampSegment).Symmetry = 1;
+                            }
+                            break;
+                        case enumOldSegments.NegativeSawToothSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.RampSegment(cycles, DataSampleCount, amp, offset, phase, 100, _minCutOff, _maxCutOff);
+                                (oNewSegment as IRampSegment).Symmetry = 0;
+                            }
+                            break;
+                        case enumOldSegments.SincSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+                                double crestFactor = Convert.ToDouble(lines[6], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.SincSegment(cycles, DataSampleCount, amp, offset, phase, crestFactor, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.ExpRiseSegment:
+                            {
+                                double amp = Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+                                double dampFactor = Convert.ToDouble(lines[6], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.ExpRiseSegment(cycles, DataSampleCount, amp, offset, phase, dampFactor, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.ExpFallSegment:
+                            {
+                                double amp = Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+                                double cycles = Convert.ToDouble(lines[4], _cultureToUse);
+                                double phase = Convert.ToDouble(lines[5], _cultureToUse);
+                                double dampFactor = Convert.ToDouble(lines[6], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.ExpFallSegment(cycles, DataSampleCount, amp, offset, phase, dampFactor, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.NoiseSegment:
+                            {
+                                double amp = 2 * Convert.ToDouble(lines[2], _cultureToUse);
+                                double offset = Convert.ToDouble(lines[3], _cultureToUse);
+
+                                oNewSegment = new WaveformLibrary.NoiseSegment(DataSampleCount, amp, offset, _minCutOff, _maxCutOff);
+                            }
+                            break;
+                        case enumOldSegments.DCSegment:
+                            {
+                                double offset = Convert.ToDouble(lines[2], _cultureToUse);
+                                oNewSegment = new WaveformLibrary.DCSegment(DataSampleCount, offset);
+
+                            }
+                            break;
+                        case enumOldSegments.ArbitrarySegment:
+                            {
+                                sReadLine = sReadFile.ReadLine();
+                                lines = sReadLine.Split(sep[0]);
+                                if (_ReadSegmentData)
                                 {
-                                    LoadArbDataInCanvasArray(lines, startIndex);
-                                    oNewSegment = new WaveformLibrary.ARBSegment(0, lines.Length - 1, _minCutOff, _maxCutOff);
-                                    startIndex += lines.Length;
-                                    lines = null;
+                                    if (_mapCh2DataArray != null)
+                                    {
+                                        LoadArbDataInCanvasArray(lines, startIndex);
+                                        oNewSegment = new WaveformLibrary.ARBSegment(0, lines.Length - 1, _minCutOff, _maxCutOff);
+                                        startIndex += lines.Length;
+                                        lines = null;
+                                    }
+                                    else
+                                    {
+                                        int[] iArray = new int[lines.Length];
+                                        for (int i = 0; i < iArray.Length; i++)
+                                        {
+                                            iArray[i] = Convert.ToInt32(lines[i], _cultureToUse);
+                                        }
+                                        oNewSegment = new WaveformLibrary.ARBSegment(FileUtility.ConvertIntToFloat(iArray), _minCutOff, _maxCutOff);
+                                        lines = null;
+                                    }
                                 }
                                 else
                                 {
-                                    int[] iArray = new int[lines.Length];
-                                    for (int i = 0; i < iArray.Length; i++)
-                                    {
-                                        iArray[i] = Convert.ToInt32(lines[i], _cultureToUse);
-                                    }
-                                    oNewSegment = new WaveformLibrary.ARBSegment(FileUtility.ConvertIntToFloat(iArray), _minCutOff, _maxCutOff);
+                                    oNewSegment = new WaveformLibrary.ARBSegment(0, lines.Length - 1, _minCutOff, _maxCutOff);
                                     lines = null;
                                 }
-                            }
-                            else
-                            {
-                                oNewSegment = new WaveformLibrary.ARBSegment(0, lines.Length - 1, _minCutOff, _maxCutOff);
-                                lines = null;
-                            }
 
-                        }
-                        break;
-                }
-                if (oNewSegment != null)
-                {
-                    if (oNewSegment.WaveType != enumWaveType.ARBWAVE)
-                    {
-                        UpdateTheCanvasArray(enumChannelID.Channel1, oNewSegment, startIndex);
-                        startIndex += DataSampleCount;
+                            }
+                            break;
                     }
-                }
-                oSegments.Add(oNewSegment);
-            } while (!sReadFile.EndOfStream);
-            oSegmentsListDictionary.Add(enumChannelID.Channel1, oSegments);
-            sReadFile.Close();
-            fReadFile.Close();
+                    if (oNewSegment != null)
+                    {
+                        if (oNewSegment.WaveType != enumWaveType.ARBWAVE)
+                        {
+                            UpdateTheCanvasArray(enumChannelID.Channel1, oNewSegment, startIndex);
+                            startIndex += DataSampleCount;
+                        }
+                    }
+                    oSegments.Add(oNewSegment);
+                } while (!sReadFile.EndOfStream);
+                oSegmentsListDictionary.Add(enumChannelID.Channel1, oSegments);
+                sReadFile.Close();
+                fReadFile.Close();
+            }
 
             return oSegmentsListDictionary;
         }
@@ -830,268 +832,270 @@ namespace Keysight.Wfe.FileOperations
 
         public void WriteSegments(IDictionary<enumChannelID, IList<ISegment>> oSegmentListDitionary)
         {
-            XmlTextWriter textWritter = new XmlTextWriter(FileName, Encoding.UTF8);
-            textWritter.Formatting = Formatting.Indented;
-            textWritter.WriteStartDocument();
-            textWritter.WriteStartElement("Root");
-
-            textWritter.WriteStartElement("Version");
-            //Writing file version -- see latest
-            textWritter.WriteString(WVF_FILE_VERSION_LATEST);
-            textWritter.WriteEndElement();
-
-            textWritter.WriteStartElement("Instrument");
-            textWritter.WriteString((string)MetaData[enumMetaDataParams.eInstrumentName]);
-            textWritter.WriteEndElement();
-
-            textWritter.WriteStartElement("SampleRate");
-            textWritter.WriteString(((double)(MetaData[enumMetaDataParams.eSamplingRate])).ToString(CultureInfo.InvariantCulture));
-            textWritter.WriteEndElement();
-
-            foreach (enumChannelID strKey in oSegmentListDitionary.Keys)
+            using (XmlTextWriter textWritter = new XmlTextWriter(FileName, Encoding.UTF8))
             {
-                textWritter.WriteStartElement(STR_CHANNEL);
-                textWritter.WriteStartAttribute(STR_NAME);
-                textWritter.WriteValue(strKey.ToString());
-                textWritter.WriteEndAttribute();
+                textWritter.Formatting = Formatting.Indented;
+                textWritter.WriteStartDocument();
+                textWritter.WriteStartElement("Root");
 
-                IList<ISegment> arrbSegments = oSegmentListDitionary[strKey];
+                textWritter.WriteStartElement("Version");
+                //Writing file version -- see latest
+                textWritter.WriteString(WVF_FILE_VERSION_LATEST);
+                textWritter.WriteEndElement();
 
-                foreach (ISegment oSegment in arrbSegments)
+                textWritter.WriteStartElement("Instrument");
+                textWritter.WriteString((string)MetaData[enumMetaDataParams.eInstrumentName]);
+                textWritter.WriteEndElement();
+
+                textWritter.WriteStartElement("SampleRate");
+                textWritter.WriteString(((double)(MetaData[enumMetaDataParams.eSamplingRate])).ToString(CultureInfo.InvariantCulture));
+                textWritter.WriteEndElement();
+
+                foreach (enumChannelID strKey in oSegmentListDitionary.Keys)
                 {
-                    textWritter.WriteStartElement(STR_SEGMENT);
-
+                    textWritter.WriteStartElement(STR_CHANNEL);
                     textWritter.WriteStartAttribute(STR_NAME);
-                    textWritter.WriteValue(oSegment.WaveType.ToString());
+                    textWritter.WriteValue(strKey.ToString());
                     textWritter.WriteEndAttribute();
 
-                    textWritter.WriteStartAttribute(STR_TOTAL_SAMPLES);
-                    textWritter.WriteValue(oSegment.DataSamplesCount.ToString(CultureInfo.InvariantCulture));
-                    textWritter.WriteEndAttribute();
+                    IList<ISegment> arrbSegments = oSegmentListDitionary[strKey];
 
-                    textWritter.WriteStartAttribute(STR_AMPLITUDE);
-                    textWritter.WriteValue(oSegment.Amplitude.ToString(CultureInfo.InvariantCulture));
-                    textWritter.WriteEndAttribute();
-
-                    textWritter.WriteStartAttribute(STR_OFFSET);
-                    textWritter.WriteValue(oSegment.Offset.ToString(CultureInfo.InvariantCulture));
-                    textWritter.WriteEndAttribute();
-
-                    textWritter.WriteStartAttribute(STR_CYCLES);
-                    textWritter.WriteValue(oSegment.Cycles.ToString(CultureInfo.InvariantCulture));
-                    textWritter.WriteEndAttribute();
-
-                    textWritter.WriteStartAttribute(STR_PHASE);
-                    textWritter.WriteValue(oSegment.Phase.ToString(CultureInfo.InvariantCulture));
-                    textWritter.WriteEndAttribute();
-
-
-
-                    switch (oSegment.WaveType)
+                    foreach (ISegment oSegment in arrbSegments)
                     {
-                        case enumWaveType.SineWave:
-                        case enumWaveType.TriangleWave:
-                        case enumWaveType.LineWave:
-                        case enumWaveType.NoiseWave:
-                        case enumWaveType.HalfSineWave:
-                            break;
-                        case enumWaveType.RampWave:
-                            textWritter.WriteStartAttribute(STR_SYMMETRY);
-                            textWritter.WriteValue(((IRampSegment)oSegment).Symmetry.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.SquareWave:
-                            textWritter.WriteStartAttribute(STR_DUTY_CYCLE);
-                            textWritter.WriteValue((oSegment as ISquareSegment).DutyCycle.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.PulseWave:
-                            textWritter.WriteStartAttribute(STR_PULSE_WIDTH);
-                            textWritter.WriteValue((oSegment as IPulseSegment).PulseWidth.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                        textWritter.WriteStartElement(STR_SEGMENT);
 
-                            textWritter.WriteStartAttribute(STR_RISE_SAMPLES);
-                            textWritter.WriteValue((oSegment as IPulseSegment).RiseSamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                        textWritter.WriteStartAttribute(STR_NAME);
+                        textWritter.WriteValue(oSegment.WaveType.ToString());
+                        textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_FALL_SAMPLES);
-                            textWritter.WriteValue((oSegment as IPulseSegment).FallSamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                        textWritter.WriteStartAttribute(STR_TOTAL_SAMPLES);
+                        textWritter.WriteValue(oSegment.DataSamplesCount.ToString(CultureInfo.InvariantCulture));
+                        textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_RISE_TRANSITION_TYPE);
-                            textWritter.WriteValue((oSegment as IPulseSegment).RiseTransitionType.ToString());
-                            textWritter.WriteEndAttribute();
+                        textWritter.WriteStartAttribute(STR_AMPLITUDE);
+                        textWritter.WriteValue(oSegment.Amplitude.ToString(CultureInfo.InvariantCulture));
+                        textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_FALL_TRANSITION_TYPE);
-                            textWritter.WriteValue((oSegment as IPulseSegment).FallTransitionType.ToString());
-                            textWritter.WriteEndAttribute();
+                        textWritter.WriteStartAttribute(STR_OFFSET);
+                        textWritter.WriteValue(oSegment.Offset.ToString(CultureInfo.InvariantCulture));
+                        textWritter.WriteEndAttribute();
+
+                        textWritter.WriteStartAttribute(STR_CYCLES);
+                        textWritter.WriteValue(oSegment.Cycles.ToString(CultureInfo.InvariantCulture));
+                        textWritter.WriteEndAttribute();
+
+                        textWritter.WriteStartAttribute(STR_PHASE);
+                        textWritter.WriteValue(oSegment.Phase.ToString(CultureInfo.InvariantCulture));
+                        textWritter.WriteEndAttribute();
 
 
-                            break;
-                        case enumWaveType.ExpoRiseWave:
-                            textWritter.WriteStartAttribute(STR_DAMP_FACTOR);
-                            textWritter.WriteValue((oSegment as IExponentialSegment).DampFactor.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.ExpoFallWave:
-                            textWritter.WriteStartAttribute(STR_DAMP_FACTOR);
-                            textWritter.WriteValue((oSegment as IExponentialSegment).DampFactor.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.LogarithmicWave:
-                            break;
-                        case enumWaveType.DampOscillationWave:
-                            textWritter.WriteStartAttribute(STR_DECAY_CONSTANT);
-                            textWritter.WriteValue((oSegment as IDampOscillationSegment).DecayConstant.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_ZERO_CROSSING);
-                            textWritter.WriteValue((oSegment as IDampOscillationSegment).ZeroCrossing.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.DiSineWave:
-                            textWritter.WriteStartAttribute(STR_CREST_FACTOR);
-                            textWritter.WriteValue((oSegment as IDisSineSegment).CrestFactor.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.SincWave:
-                            textWritter.WriteStartAttribute(STR_ZERO_CROSSING);
-                            textWritter.WriteValue((oSegment as ISincSegment).ZeroCrossing.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.SweepWave:
-                            textWritter.WriteStartAttribute(STR_START_FREQUENCY);
-                            textWritter.WriteValue((oSegment as ISweepSegment).StartFrequency.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            textWritter.WriteStartAttribute(STR_END_FREQUENCY);
-                            textWritter.WriteValue((oSegment as ISweepSegment).EndFrequency.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            textWritter.WriteStartAttribute(STR_SWEEP_TYPE);
-                            textWritter.WriteValue((oSegment as ISweepSegment).SweepType.ToString());
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.SurgeWave:
-                            textWritter.WriteStartAttribute(STR_RISE_DAMP);
-                            textWritter.WriteValue((oSegment as ISurgeSegment).RiseDamp.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            textWritter.WriteStartAttribute(STR_FALL_DAMP);
-                            textWritter.WriteValue((oSegment as ISurgeSegment).FallDamp.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            textWritter.WriteStartAttribute(STR_SURGE_FACTOR);
-                            textWritter.WriteValue((oSegment as ISurgeSegment).SurgeFactor.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            break;
-                        case enumWaveType.HaverSineWave:
-                            break;
-                        case enumWaveType.GaussianWave:
-                            textWritter.WriteStartAttribute(STR_FULL_WIDTH);
-                            textWritter.WriteValue((oSegment as IGaussianSegment).FullWidth.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-
-                            break;
-                        case enumWaveType.LorentzWave:
-                            textWritter.WriteStartAttribute(STR_HALF_WIDTH);
-                            textWritter.WriteValue((oSegment as ILorentzSegment).HalfWidth.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.MultiTone:
-                            {
-
-                                IMultiToneSegment multiToneSegment = oSegment as IMultiToneSegment;
-                                textWritter.WriteStartAttribute(STR_CENTER_FREQUENCY);
-                                textWritter.WriteValue(multiToneSegment.CenterFrequency.ToString(CultureInfo.InvariantCulture));
+                        switch (oSegment.WaveType)
+                        {
+                            case enumWaveType.SineWave:
+                            case enumWaveType.TriangleWave:
+                            case enumWaveType.LineWave:
+                            case enumWaveType.NoiseWave:
+                            case enumWaveType.HalfSineWave:
+                                break;
+                            case enumWaveType.RampWave:
+                                textWritter.WriteStartAttribute(STR_SYMMETRY);
+                                textWritter.WriteValue(((IRampSegment)oSegment).Symmetry.ToString(CultureInfo.InvariantCulture));
                                 textWritter.WriteEndAttribute();
-                                textWritter.WriteStartAttribute(STR_TONE_PHASE);
-                                textWritter.WriteValue(multiToneSegment.TonePhase.ToString(CultureInfo.InvariantCulture));
+                                break;
+                            case enumWaveType.SquareWave:
+                                textWritter.WriteStartAttribute(STR_DUTY_CYCLE);
+                                textWritter.WriteValue((oSegment as ISquareSegment).DutyCycle.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.PulseWave:
+                                textWritter.WriteStartAttribute(STR_PULSE_WIDTH);
+                                textWritter.WriteValue((oSegment as IPulseSegment).PulseWidth.ToString(CultureInfo.InvariantCulture));
                                 textWritter.WriteEndAttribute();
 
-                                textWritter.WriteStartAttribute(STR_TONE_SPACING);
-                                textWritter.WriteValue(multiToneSegment.ToneSpacing.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteStartAttribute(STR_RISE_SAMPLES);
+                                textWritter.WriteValue((oSegment as IPulseSegment).RiseSamples.ToString(CultureInfo.InvariantCulture));
                                 textWritter.WriteEndAttribute();
 
-                                textWritter.WriteStartAttribute(STR_NO_OF_TONES);
-                                textWritter.WriteValue(multiToneSegment.NoofTones.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteStartAttribute(STR_FALL_SAMPLES);
+                                textWritter.WriteValue((oSegment as IPulseSegment).FallSamples.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                textWritter.WriteStartAttribute(STR_RISE_TRANSITION_TYPE);
+                                textWritter.WriteValue((oSegment as IPulseSegment).RiseTransitionType.ToString());
+                                textWritter.WriteEndAttribute();
+
+                                textWritter.WriteStartAttribute(STR_FALL_TRANSITION_TYPE);
+                                textWritter.WriteValue((oSegment as IPulseSegment).FallTransitionType.ToString());
                                 textWritter.WriteEndAttribute();
 
 
-                                textWritter.WriteStartAttribute(STR_TONE_PHASE_TYPE);
-                                textWritter.WriteValue(multiToneSegment.TonePhaseType.ToString());
+                                break;
+                            case enumWaveType.ExpoRiseWave:
+                                textWritter.WriteStartAttribute(STR_DAMP_FACTOR);
+                                textWritter.WriteValue((oSegment as IExponentialSegment).DampFactor.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.ExpoFallWave:
+                                textWritter.WriteStartAttribute(STR_DAMP_FACTOR);
+                                textWritter.WriteValue((oSegment as IExponentialSegment).DampFactor.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.LogarithmicWave:
+                                break;
+                            case enumWaveType.DampOscillationWave:
+                                textWritter.WriteStartAttribute(STR_DECAY_CONSTANT);
+                                textWritter.WriteValue((oSegment as IDampOscillationSegment).DecayConstant.ToString(CultureInfo.InvariantCulture));
                                 textWritter.WriteEndAttribute();
 
-                                textWritter.WriteStartAttribute(STR_NODE_LENGTH);
-                                textWritter.WriteValue(multiToneSegment.Tnode.Count.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteStartAttribute(STR_ZERO_CROSSING);
+                                textWritter.WriteValue((oSegment as IDampOscillationSegment).ZeroCrossing.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.DiSineWave:
+                                textWritter.WriteStartAttribute(STR_CREST_FACTOR);
+                                textWritter.WriteValue((oSegment as IDisSineSegment).CrestFactor.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.SincWave:
+                                textWritter.WriteStartAttribute(STR_ZERO_CROSSING);
+                                textWritter.WriteValue((oSegment as ISincSegment).ZeroCrossing.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.SweepWave:
+                                textWritter.WriteStartAttribute(STR_START_FREQUENCY);
+                                textWritter.WriteValue((oSegment as ISweepSegment).StartFrequency.ToString(CultureInfo.InvariantCulture));
                                 textWritter.WriteEndAttribute();
 
-                                for (int i = 0; i < multiToneSegment.Tnode.Count; i++)
+                                textWritter.WriteStartAttribute(STR_END_FREQUENCY);
+                                textWritter.WriteValue((oSegment as ISweepSegment).EndFrequency.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                textWritter.WriteStartAttribute(STR_SWEEP_TYPE);
+                                textWritter.WriteValue((oSegment as ISweepSegment).SweepType.ToString());
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.SurgeWave:
+                                textWritter.WriteStartAttribute(STR_RISE_DAMP);
+                                textWritter.WriteValue((oSegment as ISurgeSegment).RiseDamp.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                textWritter.WriteStartAttribute(STR_FALL_DAMP);
+                                textWritter.WriteValue((oSegment as ISurgeSegment).FallDamp.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                textWritter.WriteStartAttribute(STR_SURGE_FACTOR);
+                                textWritter.WriteValue((oSegment as ISurgeSegment).SurgeFactor.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                break;
+                            case enumWaveType.HaverSineWave:
+                                break;
+                            case enumWaveType.GaussianWave:
+                                textWritter.WriteStartAttribute(STR_FULL_WIDTH);
+                                textWritter.WriteValue((oSegment as IGaussianSegment).FullWidth.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+
+                                break;
+                            case enumWaveType.LorentzWave:
+                                textWritter.WriteStartAttribute(STR_HALF_WIDTH);
+                                textWritter.WriteValue((oSegment as ILorentzSegment).HalfWidth.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.MultiTone:
                                 {
-                                    textWritter.WriteStartElement("MultiToneNode");
 
-                                    textWritter.WriteStartAttribute(STR_TONE_NUMBER);
-                                    textWritter.WriteValue(multiToneSegment.Tnode[i].ToneNumber.ToString(CultureInfo.InvariantCulture));
+                                    IMultiToneSegment multiToneSegment = oSegment as IMultiToneSegment;
+                                    textWritter.WriteStartAttribute(STR_CENTER_FREQUENCY);
+                                    textWritter.WriteValue(multiToneSegment.CenterFrequency.ToString(CultureInfo.InvariantCulture));
+                                    textWritter.WriteEndAttribute();
+                                    textWritter.WriteStartAttribute(STR_TONE_PHASE);
+                                    textWritter.WriteValue(multiToneSegment.TonePhase.ToString(CultureInfo.InvariantCulture));
                                     textWritter.WriteEndAttribute();
 
-                                    textWritter.WriteStartAttribute(STR_TONE_FREQ);
-                                    textWritter.WriteValue(multiToneSegment.Tnode[i].CenterFreq.ToString(CultureInfo.InvariantCulture));
+                                    textWritter.WriteStartAttribute(STR_TONE_SPACING);
+                                    textWritter.WriteValue(multiToneSegment.ToneSpacing.ToString(CultureInfo.InvariantCulture));
                                     textWritter.WriteEndAttribute();
 
-                                    textWritter.WriteStartAttribute(STR_TONENODE_PHASE);
-                                    textWritter.WriteValue(multiToneSegment.Tnode[i].Phase.ToString(CultureInfo.InvariantCulture));
+                                    textWritter.WriteStartAttribute(STR_NO_OF_TONES);
+                                    textWritter.WriteValue(multiToneSegment.NoofTones.ToString(CultureInfo.InvariantCulture));
                                     textWritter.WriteEndAttribute();
 
-                                    textWritter.WriteStartAttribute(STR_TONE_ONOFF);
-                                    textWritter.WriteValue(multiToneSegment.Tnode[i].ToneOnOff.ToString(CultureInfo.InvariantCulture));
+
+                                    textWritter.WriteStartAttribute(STR_TONE_PHASE_TYPE);
+                                    textWritter.WriteValue(multiToneSegment.TonePhaseType.ToString());
                                     textWritter.WriteEndAttribute();
 
-                                    textWritter.WriteEndElement();//MultiNode end
+                                    textWritter.WriteStartAttribute(STR_NODE_LENGTH);
+                                    textWritter.WriteValue(multiToneSegment.Tnode.Count.ToString(CultureInfo.InvariantCulture));
+                                    textWritter.WriteEndAttribute();
+
+                                    for (int i = 0; i < multiToneSegment.Tnode.Count; i++)
+                                    {
+                                        textWritter.WriteStartElement("MultiToneNode");
+
+                                        textWritter.WriteStartAttribute(STR_TONE_NUMBER);
+                                        textWritter.WriteValue(multiToneSegment.Tnode[i].ToneNumber.ToString(CultureInfo.InvariantCulture));
+                                        textWritter.WriteEndAttribute();
+
+                                        textWritter.WriteStartAttribute(STR_TONE_FREQ);
+                                        textWritter.WriteValue(multiToneSegment.Tnode[i].CenterFreq.ToString(CultureInfo.InvariantCulture));
+                                        textWritter.WriteEndAttribute();
+
+                                        textWritter.WriteStartAttribute(STR_TONENODE_PHASE);
+                                        textWritter.WriteValue(multiToneSegment.Tnode[i].Phase.ToString(CultureInfo.InvariantCulture));
+                                        textWritter.WriteEndAttribute();
+
+                                        textWritter.WriteStartAttribute(STR_TONE_ONOFF);
+                                        textWritter.WriteValue(multiToneSegment.Tnode[i].ToneOnOff.ToString(CultureInfo.InvariantCulture));
+                                        textWritter.WriteEndAttribute();
+
+                                        textWritter.WriteEndElement();//MultiNode end
+                                    }
                                 }
-                            }
-                            break;
-                        case enumWaveType.StairStep:
-                            textWritter.WriteStartAttribute(STR_STEP_COUNT);
-                            textWritter.WriteValue((oSegment as IStairStepSegment).StepCount.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
-                        case enumWaveType.TrapezoidalWave:
-                            textWritter.WriteStartAttribute(STR_RISE_SAMPLES);
-                            textWritter.WriteValue((oSegment as ITrapezoidalSegment).RiseSamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.StairStep:
+                                textWritter.WriteStartAttribute(STR_STEP_COUNT);
+                                textWritter.WriteValue((oSegment as IStairStepSegment).StepCount.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
+                            case enumWaveType.TrapezoidalWave:
+                                textWritter.WriteStartAttribute(STR_RISE_SAMPLES);
+                                textWritter.WriteValue((oSegment as ITrapezoidalSegment).RiseSamples.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_FALL_SAMPLES);
-                            textWritter.WriteValue((oSegment as ITrapezoidalSegment).FallSamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                                textWritter.WriteStartAttribute(STR_FALL_SAMPLES);
+                                textWritter.WriteValue((oSegment as ITrapezoidalSegment).FallSamples.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_HOLD_SAMPLES);
-                            textWritter.WriteValue((oSegment as ITrapezoidalSegment).HoldSamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                                textWritter.WriteStartAttribute(STR_HOLD_SAMPLES);
+                                textWritter.WriteValue((oSegment as ITrapezoidalSegment).HoldSamples.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
 
-                            textWritter.WriteStartAttribute(STR_DELAY_SAMPLES);
-                            textWritter.WriteValue((oSegment as ITrapezoidalSegment).DelaySamples.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
-                            break;
+                                textWritter.WriteStartAttribute(STR_DELAY_SAMPLES);
+                                textWritter.WriteValue((oSegment as ITrapezoidalSegment).DelaySamples.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
+                                break;
 
-                        case enumWaveType.SerialDataWave:
-                            textWritter.WriteStartAttribute(STR_USER_DATA);
-                            textWritter.WriteValue((oSegment as ISerialSegment).UserData.ToString(CultureInfo.InvariantCulture));
-                            textWritter.WriteEndAttribute();
+                            case enumWaveType.SerialDataWave:
+                                textWritter.WriteStartAttribute(STR_USER_DATA);
+                                textWritter.WriteValue((oSegment as ISerialSegment).UserData.ToString(CultureInfo.InvariantCulture));
+                                textWritter.WriteEndAttribute();
 
-                            break;
+                                break;
 
-                        case enumWaveType.ARBWAVE:
-                            oSegment.WriteData(textWritter);
-                            break;
+                            case enumWaveType.ARBWAVE:
+                                oSegment.WriteData(textWritter);
+                                break;
+                        }
+                        textWritter.WriteEndElement();
                     }
                     textWritter.WriteEndElement();
                 }
                 textWritter.WriteEndElement();
+                textWritter.WriteEndDocument();
+                textWritter.Close();
             }
-            textWritter.WriteEndElement();
-            textWritter.WriteEndDocument();
-            textWritter.Close();
         }
 
         public IDictionary<enumMetaDataParams, Object> ReadMetaData()

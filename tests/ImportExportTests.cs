@@ -115,6 +115,10 @@ namespace Keysight.Wfe.FileOperations.Tests
 
             Assert.Equal(Samples(oData, enumChannelID.Channel1), Samples(oRead, enumChannelID.Channel1));
             Assert.Equal(Samples(oData, enumChannelID.Channel2), Samples(oRead, enumChannelID.Channel2));
+
+            // A path that cannot be written reaches the caller.
+            string strMissing = Path.Combine(Path.GetDirectoryName(strPath), "missing", strFileName);
+            Assert.ThrowsAny<IOException>(() => ImportExportFactory.Export(oData, strMissing, new Dictionary<enumImportExportSettings, object>()));
         }
     }
 }

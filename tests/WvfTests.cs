@@ -152,5 +152,21 @@ namespace Keysight.Wfe.FileOperations.Tests
 
             Assert.Throws<FileException>(() => oFile.ReadSegmentsList());
         }
+
+        [Fact]
+        public void FailedReadOrWrite_LeavesTheFileFree()
+        {
+            string strOld = TestFiles.NewPath("bad old.wvf");
+            File.WriteAllText(strOld, "1.00.00\r\nChannel1\r\n0.UnknownSegment,4,1\r\n");
+            Assert.ThrowsAny<Exception>(() => ((IData_File)FileFactory.GetFileObject(strOld)).ReadSegmentsList());
+            File.Open(strOld, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+
+            // A .wvf names its instrument; without one the save fails part way.
+            string strNew = TestFiles.NewPath("no instrument.wvf");
+            Assert.Throws<KeyNotFoundException>(() => FileFactory.SaveWaveformFile(strNew,
+                new Dictionary<enumChannelID, IList<ISegment>> { { enumChannelID.Channel1, new List<ISegment> { new DCSegment(4, 1) } } },
+                new Dictionary<enumMetaDataParams, object> { { enumMetaDataParams.eSamplingRate, SAMPLE_RATE } }));
+            File.Open(strNew, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+        }
     }
 }
